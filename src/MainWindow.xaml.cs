@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Interop;
+using SelsaTia.MyMessageBox;
 
 namespace SelsaTia
 {

@@ -1,9 +1,12 @@
 using SelsaTia.ReadXml;
+using SelsaTia.MyMessageBox;
 using log4net;
 using log4net.Config;
 using System;
 using System.Threading;
 using System.Windows;
+
+[assembly: XmlConfigurator(Watch = true)]
 
 namespace SelsaTia
 {

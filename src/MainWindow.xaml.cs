@@ -79,7 +79,7 @@ namespace SelsaTia
                 this.keyboardTab.Visibility = Visibility.Hidden;
                 this.usbTab.Visibility = Visibility.Hidden;
                 this.lanTab.Visibility = Visibility.Hidden;
-                this.buttonTab.Visibility = Visibility.Hidden;
+                this.buttontab.Visibility = Visibility.Hidden;
                 this.sataTab.Visibility = Visibility.Hidden;
                 this.defaultBtn.Visibility = Visibility.Hidden;
             }

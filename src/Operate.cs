@@ -362,10 +362,11 @@ namespace SelsaTia
 
         private static byte[] StringToByte(string pwd)
         {
-            // Header of 3 bytes followed by ASCII text. Byte 0 gets the length cast to a byte, so
-            // a 300-character string stores 44. Characters outside ASCII are encoded as '?'.
+            // Header of 3 bytes followed by ASCII text. Bytes 0 and 1 hold the 16-bit length, low
+            // byte first, as GetOwnerString reads it. Characters outside ASCII are encoded as '?'.
             byte[] temp = new byte[pwd.Length + 3];
             temp[0] = (byte)pwd.Length;
+            temp[1] = (byte)(pwd.Length >> 8);
             System.Text.Encoding.ASCII.GetBytes(pwd, 0, pwd.Length, temp, 3);
             return temp;
         }

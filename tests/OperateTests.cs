@@ -265,6 +265,7 @@ namespace SelsaTia.Tests
         public void ApplyCommitsAndRestartsAndErrorsAreLogged()
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;
+            File.Delete(Path.Combine(folder, "SelsaTia.log"));
             XmlConfigurator.Configure(LogManager.GetRepository(typeof(Operate).Assembly),
                                       new FileInfo(Path.Combine(folder, "SelsaTia.exe.config")));
 

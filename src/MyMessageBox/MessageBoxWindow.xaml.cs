@@ -113,11 +113,18 @@ namespace SelsaTia.MyMessageBox
                     this.DialogResult = false;
                 }
             }
-            else if (this.first ? entry.Length != 0 : entry == this.password)
+            else if (this.first)
+            {
+                if (entry.Length != 0)
+                {
+                    this.DialogResult = true;
+                }
+            }
+            else if (entry == this.password)
             {
                 this.DialogResult = true;
             }
-            else if (!this.first)
+            else
             {
                 Refuse(8);
             }

@@ -118,9 +118,10 @@ BOOL DeviceIoControl(void *device, unsigned code, const unsigned char *in, int i
     case 0x82D: /* commit the settings */
         return 1;
     case 0x830:
-        owner_len = in[0] | in[1] << 8;
-        if (owner_len > sizeof owner || in_size < 3 + (int)owner_len)
+        i = in[0] | in[1] << 8;
+        if (i > sizeof owner || in_size < 3 + (int)i)
             return 0;
+        owner_len = (unsigned)i;
         memcpy(owner, in + 3, owner_len);
         return 1;
     case 0x831:

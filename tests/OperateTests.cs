@@ -18,6 +18,7 @@ namespace SelsaTia.Tests
     public class OperateTests
     {
         delegate bool Getter(ref int value);
+        delegate bool BitsGetter(ref int high, ref int low);
 
         public OperateTests()
         {
@@ -63,29 +64,25 @@ namespace SelsaTia.Tests
         [Fact]
         public void Sata() { SetThenGet(Operate.SetSata, Operate.GetSata); }
 
-        [Fact]
-        public void LanKeepsLanInBitOneAndWakeInBitZero()
+        /// <summary>
+        /// Sets (1, 0) then (0, 1), so two bits that trade places can't pass.
+        /// </summary>
+        static void SetThenGetBits(Func<int, int, bool> set, BitsGetter get)
         {
-            int lan = -1, wake = -1;
-            Assert.True(Operate.SetLan(1, 0));
-            Assert.True(Operate.GetLan(ref lan, ref wake));
-            Assert.Equal(new[] { 1, 0 }, new[] { lan, wake });
-            Assert.True(Operate.SetLan(0, 1));
-            Assert.True(Operate.GetLan(ref lan, ref wake));
-            Assert.Equal(new[] { 0, 1 }, new[] { lan, wake });
+            foreach (int[] bits in new[] { new[] { 1, 0 }, new[] { 0, 1 } })
+            {
+                int high = -1, low = -1;
+                Assert.True(set(bits[0], bits[1]));
+                Assert.True(get(ref high, ref low));
+                Assert.Equal(bits, new[] { high, low });
+            }
         }
 
         [Fact]
-        public void ButtonKeepsBeepInBitOneAndButtonsInBitZero()
-        {
-            int beep = -1, buttons = -1;
-            Assert.True(Operate.SetButton(1, 0));
-            Assert.True(Operate.GetButton(ref beep, ref buttons));
-            Assert.Equal(new[] { 1, 0 }, new[] { beep, buttons });
-            Assert.True(Operate.SetButton(0, 1));
-            Assert.True(Operate.GetButton(ref beep, ref buttons));
-            Assert.Equal(new[] { 0, 1 }, new[] { beep, buttons });
-        }
+        public void LanKeepsLanInBitOneAndWakeInBitZero() { SetThenGetBits(Operate.SetLan, Operate.GetLan); }
+
+        [Fact]
+        public void ButtonKeepsBeepInBitOneAndButtonsInBitZero() { SetThenGetBits(Operate.SetButton, Operate.GetButton); }
 
         [Fact]
         public void SettersRefuseValuesOtherThanZeroAndOne()

@@ -302,7 +302,6 @@ namespace SelsaTia
             string data = "";
             //original boot sequence
             List<string> original = new List<string>();
-            this.beforeBootOptList = new List<string>();
             this.bbootOptList = new List<string>();
 
             //get ec

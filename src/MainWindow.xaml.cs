@@ -765,7 +765,7 @@ namespace SelsaTia
         {
             if (this.bootOptList != null)
             {
-                if (this.bootOptList.Items.Count != 0)
+                if (this.bootOptList.Items.Count != 0 && this.bootOptList.SelectedIndex != -1)
                 {
                     int nowIndex = this.bootOptList.SelectedIndex;
                     ListBoxItem tempItem = (ListBoxItem)this.bootOptList.Items[nowIndex];
@@ -786,7 +786,7 @@ namespace SelsaTia
         {
             if (this.bootOptList != null)
             {
-                if (this.bootOptList.Items.Count != 0)
+                if (this.bootOptList.Items.Count != 0 && this.bootOptList.SelectedIndex != -1)
                 {
                     int nowIndex = this.bootOptList.SelectedIndex;
                     ListBoxItem tempItem = (ListBoxItem)this.bootOptList.Items[nowIndex];

@@ -58,7 +58,7 @@ namespace SelsaTia
             OutBuffer temp = (OutBuffer)obj;
 
             // The unmanaged block allocated here is freed by IntptrToStruct once the reply has
-            // been read back.
+            // been read back, or by the caller when the call fails.
             int size = Marshal.SizeOf(obj);
             IntPtr ptr = Marshal.AllocHGlobal(size);
             Marshal.StructureToPtr(obj, ptr, false);
@@ -76,7 +76,7 @@ namespace SelsaTia
             //而无法获得缓冲区的大小
             Buffer temp = (Buffer)obj;
 
-            // As above, IntptrToStruct frees this block after the call.
+            // As above, IntptrToStruct or the failed call's caller frees this block.
             int size = Marshal.SizeOf(obj);
             IntPtr ptr = Marshal.AllocHGlobal(size);
             Marshal.StructureToPtr(obj, ptr, false);
@@ -132,6 +132,8 @@ namespace SelsaTia
             if (!ret)
             {
                 Logger.log.Error("lmn: setdevice error! + error:" + Marshal.GetLastWin32Error());
+                Marshal.FreeHGlobal(temp1);
+                Marshal.FreeHGlobal(temp2);
                 return false;
             }
             OutBuffer outputTemp = (OutBuffer)IntptrToStruct(temp2, typeof(OutBuffer));
@@ -179,6 +181,8 @@ namespace SelsaTia
             if (!ret)
             {
                 Logger.log.Error("lmn: setdevice error! + error:" + Marshal.GetLastWin32Error());
+                Marshal.FreeHGlobal(temp1);
+                Marshal.FreeHGlobal(temp2);
                 return false;
             }
             Buffer outputTemp = (Buffer)IntptrToStruct(temp2, typeof(Buffer));
@@ -222,6 +226,8 @@ namespace SelsaTia
             if (!ret)
             {
                 Logger.log.Error("lmn: get device error !  error:" + Marshal.GetLastWin32Error());
+                Marshal.FreeHGlobal(temp1);
+                Marshal.FreeHGlobal(temp2);
                 return false;
             }
 
@@ -268,6 +274,8 @@ namespace SelsaTia
             if (!ret)
             {
                 Logger.log.Error("lmn: get device error !  error:" + Marshal.GetLastWin32Error());
+                Marshal.FreeHGlobal(temp1);
+                Marshal.FreeHGlobal(temp2);
                 return false;
             }
 

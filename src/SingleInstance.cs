@@ -31,9 +31,17 @@ namespace SelsaTia
             Process[] processesByName = Process.GetProcessesByName(current.ProcessName);
             foreach (Process process in processesByName)
             {
-                if ((process.MainModule.FileName == fileName) && (process.Id != current.Id))
+                // A process of another session, or one that is exiting, can't give its module and
+                // is skipped.
+                try
                 {
-                    return process;
+                    if ((process.MainModule.FileName == fileName) && (process.Id != current.Id))
+                    {
+                        return process;
+                    }
+                }
+                catch (Exception)
+                {
                 }
             }
             return null;

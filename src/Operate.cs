@@ -51,32 +51,10 @@ namespace SelsaTia
         /// </summary>
         /// <param name="obj">结构体</param>
         /// <returns>非托管指针</returns>
-        unsafe private static IntPtr StructToIntptrToo(object obj)
-        {
-            //通过创建实例来初始化结构体的类型, 在调用marshal.SizeOf时会因为inputBuffer类型为抽象类型
-            //而无法获得缓冲区的大小
-            OutBuffer temp = (OutBuffer)obj;
-
-            // The unmanaged block allocated here is freed by IntptrToStruct once the reply has
-            // been read back, or by the caller when the call fails.
-            int size = Marshal.SizeOf(obj);
-            IntPtr ptr = Marshal.AllocHGlobal(size);
-            Marshal.StructureToPtr(obj, ptr, false);
-            return ptr;
-        }
-
-        /// <summary>
-        /// 将结构体转换为非托管指针, 用于作为IO控制码输入申请的空间使用
-        /// </summary>
-        /// <param name="obj">结构体</param>
-        /// <returns>非托管指针</returns>
         unsafe private static IntPtr StructToIntptr(object obj)
         {
-            //通过创建实例来初始化结构体的类型, 在调用marshal.SizeOf时会因为inputBuffer类型为抽象类型
-            //而无法获得缓冲区的大小
-            Buffer temp = (Buffer)obj;
-
-            // As above, IntptrToStruct or the failed call's caller frees this block.
+            // The unmanaged block allocated here is freed by IntptrToStruct once the reply has
+            // been read back, or by the caller when the call fails.
             int size = Marshal.SizeOf(obj);
             IntPtr ptr = Marshal.AllocHGlobal(size);
             Marshal.StructureToPtr(obj, ptr, false);
@@ -125,7 +103,7 @@ namespace SelsaTia
             IntPtr temp1 = Marshal.AllocHGlobal(len);
             Marshal.Copy(inputBuffer, 0, temp1, inputBuffer.Length);
 
-            IntPtr temp2 = StructToIntptrToo(outputBuffer);
+            IntPtr temp2 = StructToIntptr(outputBuffer);
 
             // The output size passed is the managed array length: 15 for OutBuffer.
             ret = IoOperate.DeviceIoControl(handle, (int)code, temp1, inputBuffer.Length, temp2, outputBuffer.buffer.Length, out retVal, IntPtr.Zero);
@@ -220,7 +198,7 @@ namespace SelsaTia
             IntPtr temp1 = Marshal.AllocHGlobal(len);
             Marshal.Copy(inputBuffer, 0, temp1, inputBuffer.Length);
 
-            IntPtr temp2 = StructToIntptrToo(outputBuffer);
+            IntPtr temp2 = StructToIntptr(outputBuffer);
 
             ret = IoOperate.DeviceIoControl(handle, (int)code, temp1, inputBuffer.Length, temp2, outputBuffer.buffer.Length, out retVal, IntPtr.Zero);
             if (!ret)

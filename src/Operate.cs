@@ -1248,7 +1248,7 @@ namespace SelsaTia
         {
             // Returns quietly when DoExitWin succeeds. Only a failure is logged, with the last
             // Win32 error.
-            if (IoOperate.DoExitWin(2))
+            if (IoOperate.DoExitWin((int)ExitWindows.Reboot))
                 return;
             Logger.log.Info("lmn:reboot error! errorcode:"+Marshal.GetLastWin32Error());
         }

@@ -156,8 +156,8 @@ namespace SelsaTia
             this.biosText.Width = this.biosText.Text.Length * 8;
 
             //password tab
-            this.textContentList = ReadXml.LanguageXml.GetTextContents(this.passwordTabHeader.Text.ToString(), true);
-            this.tipContentList = ReadXml.LanguageXml.GetTextContents(this.passwordTabHeader.Text.ToString(), false);
+            this.textContentList = ReadXml.LanguageXml.GetTextContents(this.passwordTabHeader.Text, true);
+            this.tipContentList = ReadXml.LanguageXml.GetTextContents(this.passwordTabHeader.Text, false);
             this.passwordTitle.Text = this.textContentList[0];
             this.userGroup.Header = this.textContentList[1];
             this.unRegistBtn.Content = this.textContentList[2];
@@ -180,8 +180,8 @@ namespace SelsaTia
             this.sysLCDBtn.ToolTip = this.tipContentList[1];
 
             //bootOption tab
-            this.textContentList = ReadXml.LanguageXml.GetTextContents(this.bootTab.Text.ToString(), true);
-            this.tipContentList = ReadXml.LanguageXml.GetTextContents(this.bootTab.Text.ToString(), false);
+            this.textContentList = ReadXml.LanguageXml.GetTextContents(this.bootTab.Text, true);
+            this.tipContentList = ReadXml.LanguageXml.GetTextContents(this.bootTab.Text, false);
             this.bootTitle.Text = this.textContentList[0];
             this.bootOptGroup.Header = this.textContentList[1];
             this.highTxt.Text = this.textContentList[2];
@@ -257,8 +257,8 @@ namespace SelsaTia
             this.wireOFFBtn.ToolTip = this.tipContentList[5];
 
             //button tab
-            this.textContentList = ReadXml.LanguageXml.GetTextContents(this.buttonTab.Text.ToString(), true);
-            this.tipContentList = ReadXml.LanguageXml.GetTextContents(this.buttonTab.Text.ToString(), false);
+            this.textContentList = ReadXml.LanguageXml.GetTextContents(this.buttonTab.Text, true);
+            this.tipContentList = ReadXml.LanguageXml.GetTextContents(this.buttonTab.Text, false);
             this.buttonTitle.Text = this.textContentList[0];
             this.funGroup.Header = this.textContentList[1];
             this.funBeepGroupHeader.Text = this.textContentList[2];

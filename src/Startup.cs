@@ -46,13 +46,13 @@ namespace SelsaTia
             }
             else if(args.Length==1)
             {
-                if (args[0].ToString() == "/t:password")
+                if (args[0] == "/t:password")
                     TabIndex = 1;
-                if (args[0].ToString() == "/t:boot")
+                if (args[0] == "/t:boot")
                     TabIndex = 2;
                 // Hidden mode only loads the language data and shuts down without showing a
                 // window.
-                if (args[0].ToString() == "/t:hide")
+                if (args[0] == "/t:hide")
                     TabIndex = 9;
             }
 

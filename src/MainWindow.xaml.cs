@@ -24,7 +24,7 @@ namespace SelsaTia
         private bool isfastBtn;
         private bool isenableBtn;
         private bool iskeyEnableBtn;
-        private bool isFnkeyModeBtnBtn;
+        private bool isspecialBtn;
         private bool isusbEnableBtn;
         private bool isusb30EnableBtn;
         private bool isbuiltEnableBtn;
@@ -447,13 +447,13 @@ namespace SelsaTia
                 {
                     this.specialBtn.IsChecked = false;
                     this.standBtn.IsChecked = true;
-                    this.isFnkeyModeBtnBtn = false;
+                    this.isspecialBtn = false;
                 }
                 else
                 {
                     this.specialBtn.IsChecked = true;
                     this.standBtn.IsChecked = false;
-                    this.isFnkeyModeBtnBtn = true;
+                    this.isspecialBtn = true;
                 }
             }
 
@@ -880,7 +880,7 @@ namespace SelsaTia
                 flag++;
             }
 
-            if (this.isFnkeyModeBtnBtn != (this.specialBtn.IsChecked))
+            if (this.isspecialBtn != (this.specialBtn.IsChecked))
             {
                 NeedReboot = true;
                 flag++;
@@ -1100,9 +1100,9 @@ namespace SelsaTia
                     Operate.SetKeyboard(1);
                 }
             }
-            if (this.isFnkeyModeBtnBtn != (this.specialBtn.IsChecked))
+            if (this.isspecialBtn != (this.specialBtn.IsChecked))
             {
-                if (this.isFnkeyModeBtnBtn)
+                if (this.isspecialBtn)
                 {
                     Operate.SetFnKeyMode(0);
                 }

@@ -75,11 +75,11 @@ namespace SelsaTia
             if (!isPassword)
             {
                 this.displayTab.Visibility = Visibility.Hidden;
-                this.boottab.Visibility = Visibility.Hidden;
+                this.bootTab.Visibility = Visibility.Hidden;
                 this.keyboardTab.Visibility = Visibility.Hidden;
                 this.usbTab.Visibility = Visibility.Hidden;
                 this.lanTab.Visibility = Visibility.Hidden;
-                this.buttontab.Visibility = Visibility.Hidden;
+                this.buttonTab.Visibility = Visibility.Hidden;
                 this.sataTab.Visibility = Visibility.Hidden;
                 this.defaultBtn.Visibility = Visibility.Hidden;
             }
@@ -95,7 +95,7 @@ namespace SelsaTia
             }
             else if (Startup.TabIndex == 2)//boot tab
             {
-                this.tabctrl1.SelectedItem = this.boottab;
+                this.tabctrl1.SelectedItem = this.bootTab;
             }
             else
             {
@@ -137,12 +137,12 @@ namespace SelsaTia
             this.passwordTabHeader.Text = itemHeaderList[1];
             this.displayTab.Header = itemHeaderList[2];
             this.cpuTab.Header = itemHeaderList[3];
-            this.bootTab.Text = itemHeaderList[4];
+            this.bootTabHeader.Text = itemHeaderList[4];
             this.keyboardTab.Header = itemHeaderList[5];
             this.usbTab.Header = itemHeaderList[6];
             this.lanTab.Header = itemHeaderList[7];
             this.ledTab.Header = itemHeaderList[8];
-            this.buttonTab.Text = itemHeaderList[9];
+            this.buttonTabHeader.Text = itemHeaderList[9];
             this.sataTab.Header = itemHeaderList[10];
             //general tab
             this.textContentList = ReadXml.LanguageXml.GetTextContents(this.generalTab.Header.ToString(), true);
@@ -180,8 +180,8 @@ namespace SelsaTia
             this.sysLCDBtn.ToolTip = this.tipContentList[1];
 
             //bootOption tab
-            this.textContentList = ReadXml.LanguageXml.GetTextContents(this.bootTab.Text, true);
-            this.tipContentList = ReadXml.LanguageXml.GetTextContents(this.bootTab.Text, false);
+            this.textContentList = ReadXml.LanguageXml.GetTextContents(this.bootTabHeader.Text, true);
+            this.tipContentList = ReadXml.LanguageXml.GetTextContents(this.bootTabHeader.Text, false);
             this.bootTitle.Text = this.textContentList[0];
             this.bootOptGroup.Header = this.textContentList[1];
             this.highTxt.Text = this.textContentList[2];
@@ -257,8 +257,8 @@ namespace SelsaTia
             this.wireOFFBtn.ToolTip = this.tipContentList[5];
 
             //button tab
-            this.textContentList = ReadXml.LanguageXml.GetTextContents(this.buttonTab.Text, true);
-            this.tipContentList = ReadXml.LanguageXml.GetTextContents(this.buttonTab.Text, false);
+            this.textContentList = ReadXml.LanguageXml.GetTextContents(this.buttonTabHeader.Text, true);
+            this.tipContentList = ReadXml.LanguageXml.GetTextContents(this.buttonTabHeader.Text, false);
             this.buttonTitle.Text = this.textContentList[0];
             this.funGroup.Header = this.textContentList[1];
             this.funBeepGroupHeader.Text = this.textContentList[2];

@@ -34,7 +34,7 @@ namespace SelsaTia
         private bool isbatteryBtn;
 
         private List<string> beforeBootOptList;
-        private List<string> bbootOptList;
+        private List<string> bootOptCopy;
         private int nullDeviceNum;
         private string ownerString;
         public int UnRegisterPasswordErrTime_prev;
@@ -302,7 +302,7 @@ namespace SelsaTia
             string data = "";
             //original boot sequence
             List<string> original = new List<string>();
-            this.bbootOptList = new List<string>();
+            this.bootOptCopy = new List<string>();
 
             //get ec
             if (Operate.GetEcVersion(ref data))
@@ -590,11 +590,11 @@ namespace SelsaTia
 
         private void defaultBtn_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            this.bbootOptList = new List<string>();
+            this.bootOptCopy = new List<string>();
             // A copy is made so that the removals in Default do not change the baseline order.
             for (int i = 0; i < this.beforeBootOptList.Count; i++)
             {
-                this.bbootOptList.Add(this.beforeBootOptList[i]);
+                this.bootOptCopy.Add(this.beforeBootOptList[i]);
             }
             this.Default();
         }
@@ -625,34 +625,34 @@ namespace SelsaTia
             this.specialBtn.IsChecked = true;
             this.usb3EnableBtn.IsChecked = true;
 
-            List<string> nulllist = new List<string>();
+            List<string> defaultOrder = new List<string>();
             // "HDD0" goes first and "USB" second when present. The other entries, including
             // "NULLdevice", follow in their stored order.
-            if (this.bbootOptList.Contains("HDD0"))
+            if (this.bootOptCopy.Contains("HDD0"))
             {
-                nulllist.Add("HDD0");
-                this.bbootOptList.RemoveAt(this.bbootOptList.IndexOf("HDD0"));
+                defaultOrder.Add("HDD0");
+                this.bootOptCopy.RemoveAt(this.bootOptCopy.IndexOf("HDD0"));
             }
-            if (this.bbootOptList.Contains("USB"))
+            if (this.bootOptCopy.Contains("USB"))
             {
-                nulllist.Add("USB");
-                this.bbootOptList.RemoveAt(this.bbootOptList.IndexOf("USB"));
+                defaultOrder.Add("USB");
+                this.bootOptCopy.RemoveAt(this.bootOptCopy.IndexOf("USB"));
             }
 
-            foreach (string ss in this.bbootOptList)
+            foreach (string ss in this.bootOptCopy)
             {
-                nulllist.Add(ss);
+                defaultOrder.Add(ss);
             }
 
             this.bootOptList.Items.Clear();
             // The hidden count is rebuilt because the list is recreated from scratch.
             this.nullDeviceNum = 0;
             {
-                for (int i = 0; i < nulllist.Count; i++)
+                for (int i = 0; i < defaultOrder.Count; i++)
                 {
                     ListBoxItem tempItem = new ListBoxItem();
-                    tempItem.Content = nulllist[i];
-                    if (nulllist[i] == "NULLdevice")
+                    tempItem.Content = defaultOrder[i];
+                    if (defaultOrder[i] == "NULLdevice")
                     {
                         tempItem.Visibility = System.Windows.Visibility.Hidden;
                         this.nullDeviceNum = this.nullDeviceNum + 1;

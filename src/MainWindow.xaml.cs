@@ -685,12 +685,12 @@ namespace SelsaTia
                         ReadXml.LanguageXml.GetSingleString(2), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
                 }
-                MessageBoxWindow registBtn = new MessageBoxWindow(true, true, "", true, this.Left, this.Top, this.Width, this.Height);
-                registBtn.Owner = this;
-                registBtn.ShowDialog();
+                MessageBoxWindow unRegistPassword = new MessageBoxWindow(true, true, "", true, this.Left, this.Top, this.Width, this.Height);
+                unRegistPassword.Owner = this;
+                unRegistPassword.ShowDialog();
                 // The counter only grows while it is below 3, so the stored nibble stays within 0
                 // to 3.
-                if (registBtn.unRegisterPasswordError && UnRegisterPasswordErrTime < 3)
+                if (unRegistPassword.unRegisterPasswordError && UnRegisterPasswordErrTime < 3)
                 {
                     UnRegisterPasswordErrTime++;
                     Operate.getSVPWErrorTimes(ref UnRegisterPasswordErrTime_prev);
@@ -704,7 +704,7 @@ namespace SelsaTia
                 }
                 // A cancelled or failed dialog restores the registered state. Only an accepted
                 // dialog marks the password as removed.
-                if (registBtn.DialogResult == false)
+                if (unRegistPassword.DialogResult == false)
                 {
                     this.unRegistBtn.IsChecked = false;
                     this.registBtn.IsChecked = true;

@@ -298,7 +298,7 @@ namespace SelsaTia
         /// </summary>
         private void OperateInit()
         {
-            int rtn = 0, funtyper = 0;
+            int rtn = 0, rtn2 = 0;
             string data = "";
             //original boot sequence
             List<string> original = new List<string>();
@@ -320,7 +320,7 @@ namespace SelsaTia
             }
 
             //get user
-            if (Operate.GetPwdFlag(ref rtn, ref funtyper))
+            if (Operate.GetPwdFlag(ref rtn, ref rtn2))
             {
                 // A zero flag means no supervisor password is set.
                 if (rtn == 0)
@@ -494,7 +494,7 @@ namespace SelsaTia
             }
 
             //get LAN cntr
-            if (Operate.GetLan(ref rtn, ref funtyper))
+            if (Operate.GetLan(ref rtn, ref rtn2))
             {
                 // LAN value 1 means built-in LAN is disabled. Wake is then greyed out but keeps
                 // its own setting.
@@ -515,7 +515,7 @@ namespace SelsaTia
                     this.wakeEnableBtn.IsEnabled = true;
                 }
 
-                if (funtyper == 0)
+                if (rtn2 == 0)
                 {
                     this.wakeDisableBtn.IsChecked = true;
                     this.wakeEnableBtn.IsChecked = false;
@@ -531,7 +531,7 @@ namespace SelsaTia
             }
 
             //get Button cntr
-            if (Operate.GetButton(ref rtn, ref funtyper))
+            if (Operate.GetButton(ref rtn, ref rtn2))
             {
                 if (rtn == 1)
                 {
@@ -547,7 +547,7 @@ namespace SelsaTia
                 }
 
                 // A function value of 0 disables the function and greys out the beep choice.
-                if (funtyper == 0)
+                if (rtn2 == 0)
                 {
                     this.funDisableBtn.IsChecked = true;
                     this.funEnableBtn.IsChecked = false;
